@@ -203,7 +203,7 @@ public class AppServerComBridgeTests : IDisposable
         int recsOut;
         object param = DBNull.Value, owner = null;
         Assert.Null(bridge.AS_GetRecords("clientes", 1, out recsOut, 0, "", ref param, ref owner));
-        Assert.Contains("ProgramLogin({\"ana\", \"secreto\"})", Servidor.Llamadas[Servidor.Llamadas.Count - 2]);
+        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", Servidor.Llamadas[Servidor.Llamadas.Count - 2]);
 
         Restart("secreto");
         object dataOut;
