@@ -42,9 +42,9 @@ public class AppServerComBridgeTests : IDisposable
         Assert.Equal(0, Connect("secreto", out dataOut, out error));
     }
 
-    string LastCall()
+    string LastCall(int back = 1)
     {
-        lock (Servidor.Llamadas) return Servidor.Llamadas[Servidor.Llamadas.Count - 1];
+        lock (Servidor.Llamadas) return Servidor.Llamadas[Servidor.Llamadas.Count - back];
     }
 
     void Restart(string password)
@@ -203,13 +203,13 @@ public class AppServerComBridgeTests : IDisposable
         int recsOut;
         object param = DBNull.Value, owner = null;
         Assert.Null(bridge.AS_GetRecords("clientes", 1, out recsOut, 0, "", ref param, ref owner));
-        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", Servidor.Llamadas[Servidor.Llamadas.Count - 2]);
+        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", LastCall(2));
 
         Restart("secreto");
         object dataOut;
         string error;
         Assert.Equal(1, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", Servidor.Llamadas[Servidor.Llamadas.Count - 2]);
+        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", LastCall(2));
 
         Restart("otra");
         var e = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
