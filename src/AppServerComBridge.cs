@@ -86,12 +86,13 @@ namespace AppServerBridge
                 Resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return Resultado == null ? DBNull.Value : Resultado;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
+                // The server may still commit the delta after the client gives up, so the channel
+                // is rebuilt but the delta is not sent again.
                 InicializaServer();
 
-                Resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return Resultado == null ? DBNull.Value : Resultado;
+                throw new global::System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -340,12 +341,14 @@ namespace AppServerBridge
 
         /// <summary>
         /// Stores the endpoint arguments for later reconnects and replaces the channel; the
-        /// previous channel is not closed here.
+        /// previous channel, often faulted, is aborted here.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
         
@@ -563,8 +566,9 @@ namespace AppServerBridge
         }
 
         /// <summary>
-        /// Retries once after reconnecting. The statement may have partly run on the server before
-        /// the connection dropped, so it can execute twice.
+        /// Retries once after reconnecting when the connection drops. The statement may have partly
+        /// run on the server before the connection dropped, so it can execute twice. A timeout only
+        /// reconnects: the server may still complete the statement, so it is not sent again.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -592,15 +596,11 @@ namespace AppServerBridge
                 pDataOUT = objARecibirData;
                 return a;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
                 InicializaServer();
 
-                object[] objAEnviarData = (object[])pDataIN;
-                object[] objARecibirData;
-                int a = com.EjecutarSQL(objAEnviarData, out objARecibirData, out  pStError);
-                pDataOUT = objARecibirData;
-                return a;
+                throw new global::System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

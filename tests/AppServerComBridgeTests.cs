@@ -205,11 +205,19 @@ public class AppServerComBridgeTests : IDisposable
         Assert.Null(bridge.AS_GetRecords("clientes", 1, out recsOut, 0, "", ref param, ref owner));
         Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", LastCall(2));
 
+        // On Mono the restart shows as a timeout: an update or statement that timed out may still
+        // complete on the server, so the bridge logs in again but does not send it twice.
+        Restart("secreto");
+        int errors;
+        Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("clientes", new byte[] { 1 }, 0, out errors, ref owner)).Message);
+        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", LastCall());
+
         Restart("secreto");
         object dataOut;
         string error;
+        Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", LastCall());
         Assert.Equal(1, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-        Assert.Equal("ProgramLogin({\"ana\", \"secreto\"})", LastCall(2));
 
         Restart("otra");
         var e = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
