@@ -33,8 +33,8 @@ namespace AppServerBridge
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        private string g_valueB;
+        string g_host;
+        private string g_port;
         
         public AppServerComBridge()
         {
@@ -48,7 +48,7 @@ namespace AppServerBridge
         void InicializaServer()
         {
             //Vuelve a Inicilizar
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // If no login has happened yet, g_data_in is null and the cast inside ProgramLogin
             // yields a null array sent to the server.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -343,13 +343,13 @@ namespace AppServerBridge
         /// Stores the endpoint arguments for later reconnects and replaces the channel; the
         /// previous channel, often faulted, is aborted here.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IAppServerWcf>(host, port).Channel;
         }
         
         /// <summary>

@@ -10,7 +10,7 @@ namespace AppServerBridge
     [System.Runtime.InteropServices.Guid("B40639F1-8076-4582-B8D9-E3E253E23600")]
     public interface IAppServerComBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// Return code from the server's login; the bridge treats 1 as failure during reconnect.
