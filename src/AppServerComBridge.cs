@@ -47,7 +47,7 @@ namespace AppServerBridge
         /// </summary>
         void InicializaServer()
         {
-            //Vuelve a Inicilizar
+            //Vuelve a Inicializar
             Set_Appserver(g_host, g_port);
             // If no login has happened yet, g_data_in is null and the cast inside ProgramLogin
             // yields a null array sent to the server.
@@ -120,7 +120,7 @@ namespace AppServerBridge
 
             // The contract needs object[]; a single scalar parameter is wrapped so the call still
             // matches, e.g. 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 arr = (object[])Params;
             }
@@ -363,9 +363,9 @@ namespace AppServerBridge
                 g_data_in = p_data_in;
                 object[] objAEnviarData = (object[])p_data_in;
                 object[] objARecibirData;
-                int hl=  com.ProgramLogin(objAEnviarData, out objARecibirData, out p_txtError);
+                int Resultado = com.ProgramLogin(objAEnviarData, out objARecibirData, out p_txtError);
                 p_data_out = objARecibirData;
-                return hl;
+                return Resultado;
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -413,9 +413,9 @@ namespace AppServerBridge
             try
             {
                 object[] objARecibirData;
-                int l = com.Generic(objAEnviarData, out objARecibirData);
+                int Resultado = com.Generic(objAEnviarData, out objARecibirData);
                 pDataOUT = objARecibirData;
-                return l;
+                return Resultado;
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -492,9 +492,9 @@ namespace AppServerBridge
             try
             {
                 object[] objArrPrograma = (object[])pArrPrograma;
-                object[] objA;
-                com.BuscarPathProgramaArreglo(objArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objA);
-                pDataOUT = objA;
+                object[] objARecibirData;
+                com.BuscarPathProgramaArreglo(objArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objARecibirData);
+                pDataOUT = objARecibirData;
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -519,8 +519,7 @@ namespace AppServerBridge
             try
             {
                 object[] objAEnviarData = (object[])pDataIN;
-                int l = com.GenerarRMT(objAEnviarData);
-                return l;
+                return com.GenerarRMT(objAEnviarData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -576,9 +575,9 @@ namespace AppServerBridge
             {
                 object[] objAEnviarData = (object[])pDataIN;
                 object[] objARecibirData;
-                int a = com.EjecutarSQL(objAEnviarData, out objARecibirData, out  pStError);
+                int Resultado = com.EjecutarSQL(objAEnviarData, out objARecibirData, out pStError);
                 pDataOUT = objARecibirData;
-                return a;
+                return Resultado;
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -592,9 +591,9 @@ namespace AppServerBridge
                 // in the catch block.
                 object[] objAEnviarData = (object[])pDataIN;
                 object[] objARecibirData;
-                int a = com.EjecutarSQL(objAEnviarData, out objARecibirData, out  pStError);
+                int Resultado = com.EjecutarSQL(objAEnviarData, out objARecibirData, out pStError);
                 pDataOUT = objARecibirData;
-                return a;
+                return Resultado;
             }
             catch (System.TimeoutException e)
             {
